@@ -72,9 +72,9 @@ namespace KNmRinfcBD.Tests
             return tabla;
         }
 
-        static string[] Nombres(object paquete)
+        static string[] Nombres(DataTable tabla)
         {
-            return Paquete(paquete).Rows.Cast<DataRow>().Select(f => (string)f["nombre"]).ToArray();
+            return tabla.Rows.Cast<DataRow>().Select(f => (string)f["nombre"]).ToArray();
         }
 
         DataTable Registros(string tabla, int cuenta, out int enviados)
@@ -151,7 +151,7 @@ namespace KNmRinfcBD.Tests
 
             Assert.Equal(DBNull.Value, servidor.AS_ApplyUpdates("cambios", paquete.ToString(), -1, out errores, ref dueno));
             Assert.Equal(0, errores);
-            Assert.Equal(new[] { "x", "b", "c", "d" }, Registros("cambios", -1, out enviados).Rows.Cast<DataRow>().Select(f => (string)f["nombre"]));
+            Assert.Equal(new[] { "x", "b", "c", "d" }, Nombres(Registros("cambios", -1, out enviados)));
         }
 
         [Fact]
@@ -176,15 +176,15 @@ namespace KNmRinfcBD.Tests
         {
             CrearTabla("filas");
             object dueno = null;
-            Assert.Equal(new[] { "b" }, Nombres(servidor.AS_RowRequest("filas", 2, 0, ref dueno)));
+            Assert.Equal(new[] { "b" }, Nombres(Paquete(servidor.AS_RowRequest("filas", 2, 0, ref dueno))));
         }
 
         [Fact]
         public void AS_DataRequest_FiltraPorLaCondicion()
         {
             CrearTabla("pedidos");
-            Assert.Equal(new[] { "b", "c" }, Nombres(servidor.AS_DataRequest("pedidos", new object[] { "id > 1" })));
-            Assert.Equal(3, Nombres(servidor.AS_DataRequest("pedidos", DBNull.Value)).Length);
+            Assert.Equal(new[] { "b", "c" }, Nombres(Paquete(servidor.AS_DataRequest("pedidos", new object[] { "id > 1" }))));
+            Assert.Equal(3, Nombres(Paquete(servidor.AS_DataRequest("pedidos", DBNull.Value))).Length);
         }
 
         [Fact]
