@@ -101,6 +101,9 @@ namespace KNmRinfcBD.Tests
 
             Assert.Equal(1, Login("otra", out datos, out error));
             Assert.Equal("Usuario o clave no válidos", error);
+
+            host.Close();
+            Assert.Equal(1, Login(Clave, out datos, out error));
         }
 
         [Fact]
@@ -253,6 +256,9 @@ namespace KNmRinfcBD.Tests
             servidor.Progreso(new object[0], out datos, out error);
             Assert.Equal(new object[] { 1, 3 }, (object[])datos);
             Assert.Equal(2, Sql("select * from proceso").Length);
+
+            host.Close();
+            Assert.Equal(1, servidor.Procesar(new object[] { "insert into proceso values (4)" }, out datos, out error));
         }
 
         [Fact]
