@@ -7,7 +7,7 @@ namespace KNmRinfcBD
     [ComVisible(true), Guid("91620E38-65DE-4CED-BF1B-2B776669B287")]    
     public interface IAppServerBridge
     {
-         void Set_Appserver(string valueA, string valueB);
+         void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in,out object p_data_out,out  string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

@@ -13,21 +13,21 @@ namespace KNmRinfcBD
     {
         private IKNmRinfcWCF com;
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
 
-            com = new ServiceWrapper<IKNmRinfcWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmRinfcWCF>(pStServidor, pStPuerto).Channel;
         }
 
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
         object g_data_in, g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         #region IAppServer Members
         #region "listo"
@@ -45,7 +45,7 @@ namespace KNmRinfcBD
         {
 
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
