@@ -30,7 +30,7 @@ namespace KNmRinfcBD
         string g_puerto;
 
         #region IAppServer Members
-        #region "listo"
+        #region "KNmRinfc()"
         public KNmRinfc()
         {
 
@@ -60,7 +60,7 @@ namespace KNmRinfcBD
 
 
 
-        #region "listo"
+        #region "AS_ApplyUpdates()"
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             try
@@ -122,7 +122,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_GetRecords()"
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
 
@@ -182,7 +182,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_DataRequest()"
         public object AS_DataRequest(string ProviderName, object Data)
         {
 
@@ -224,7 +224,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_GetProviderNames()"
         public object AS_GetProviderNames()
         {
 
@@ -256,7 +256,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_GetParams()"
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
 
@@ -285,7 +285,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_RowRequest()"
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
 
@@ -315,7 +315,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AS_Execute()"
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
 
@@ -349,7 +349,7 @@ namespace KNmRinfcBD
 
         #endregion
         #region IAppServerBridge Members
-        #region "listo"
+        #region "ProgramLogin()"
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
             try
@@ -385,7 +385,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "Generic()"
         public int Generic(object pDataIN, out object pDataOUT)
         {
             object[] pData;
@@ -426,7 +426,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "BuscarFechaServidor()"
         public System.DateTime BuscarFechaServidor()
         {
             try
@@ -453,7 +453,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "ActualizarSalidas()"
         public void ActualizarSalidas(string pStCodProg)
         {
             try
@@ -482,7 +482,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "BuscarPathProgramaArreglo()"
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
         {
 
@@ -514,7 +514,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "GenerarRMT()"
         public int GenerarRMT(object pDataIN)
         {
             try
@@ -544,7 +544,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "AsignaEmpresa()"
         public void AsignaEmpresa(object pDataIN)
         {
             try
@@ -571,7 +571,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "EjecutarSQL()"
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             int retorno;
@@ -621,7 +621,7 @@ namespace KNmRinfcBD
 
         #endregion
 
-        #region "listo"
+        #region "Procesar()"
         public int Procesar(object pDataIn, out object pDataOut, out string pStError)
         {
             try
@@ -655,7 +655,7 @@ namespace KNmRinfcBD
         }
         #endregion
 
-        #region "listo"
+        #region "Progreso()"
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {
 
