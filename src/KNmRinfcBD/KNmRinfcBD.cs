@@ -66,15 +66,15 @@ namespace KNmRinfcBD
             try
             {
 
-                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object retorno = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (obj2 == null)
+                if (retorno == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return obj2;
+                    return retorno;
                 }
             }
             catch (FaultException exception)
@@ -84,29 +84,29 @@ namespace KNmRinfcBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object obj2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (obj2 == null)
+                if (retorno == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return obj2;
+                    return retorno;
                 }
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object obj2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (obj2 == null)
+                if (retorno == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return obj2;
+                    return retorno;
                 }
             }
             catch (Exception exception)
@@ -151,9 +151,9 @@ namespace KNmRinfcBD
             {
 
 
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object retorno = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
-                return obj2;
+                return retorno;
             }
 
             catch (FaultException exception)
@@ -163,16 +163,16 @@ namespace KNmRinfcBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object obj2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
-                return obj2;
+                return retorno;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object obj2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object retorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
-                return obj2;
+                return retorno;
             }
             catch (Exception exception)
             {
