@@ -661,13 +661,13 @@ namespace KNmRinfcBD
 
             int retorno;
             object[] pData;
-            object[] pDataOut1;
+            object[] pDataOUT;
             try
             {
                 pData = (object[])pDataIn;
 
-                retorno = com.Progreso(pData, out pDataOut1, out pStError);
-                pDataOut = pDataOut1;
+                retorno = com.Progreso(pData, out pDataOUT, out pStError);
+                pDataOut = pDataOUT;
                 return retorno;
             }
             catch (FaultException exception)
@@ -682,8 +682,8 @@ namespace KNmRinfcBD
 
                 pData = (object[])pDataIn;
 
-                retorno = com.Progreso(pData, out pDataOut1, out pStError);
-                pDataOut = pDataOut1;
+                retorno = com.Progreso(pData, out pDataOUT, out pStError);
+                pDataOut = pDataOUT;
                 return retorno;
             }
             catch (TimeoutException ex)
@@ -693,8 +693,8 @@ namespace KNmRinfcBD
 
                 pData = (object[])pDataIn;
 
-                retorno = com.Progreso(pData, out pDataOut1, out pStError);
-                pDataOut = pDataOut1;
+                retorno = com.Progreso(pData, out pDataOUT, out pStError);
+                pDataOut = pDataOUT;
                 return retorno;
             }
             catch (Exception exception)
